@@ -39,6 +39,7 @@ namespace KAcProasBD
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<IKAcProasWCF>(valueA, valueB).Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
         #region AppServer
