@@ -16,7 +16,7 @@ namespace KAcProasServer
         public static ServiceHost Open(int port)
         {
             ServiceHost host = new ServiceHost(typeof(KAcProasService));
-            host.AddServiceEndpoint(typeof(IKAcProasWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKAcProasWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + port + "/IKAcProasWCF");
             host.Open();
             return host;
