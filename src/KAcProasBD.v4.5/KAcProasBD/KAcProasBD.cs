@@ -251,7 +251,7 @@ namespace KAcProasBD
             }            
             catch ( System.ServiceModel.CommunicationException exc)
             {
-                throw new COMException((exc.Message)); 
+                throw new COMException(exc.Message); 
             }
             catch (TimeoutException exc)
             {
@@ -273,9 +273,8 @@ namespace KAcProasBD
                 //Para poder ser usados cuando se caiga el canal
                 g_data_in = p_data_in;
                
-                object[] vrDIn = (object[])p_data_in;
                 object[] vrDOut;
-                int xTemp = com.ProgramLogin(vrDIn, out vrDOut, out p_txtError);
+                int xTemp = com.ProgramLogin((object[])p_data_in, out vrDOut, out p_txtError);
                 p_data_out = vrDOut;
                 return xTemp;
             }
@@ -392,9 +391,8 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] arDPrograma = (Object[])pArrPrograma;
                 object[] vrDOut;
-                com.BuscarPathProgramaArreglo(arDPrograma, pStParams, pStTipUsua, pStCodUsua, out vrDOut);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out vrDOut);
                 pDataOUT = vrDOut;
             }
             catch (System.ServiceModel.FaultException exc)
@@ -419,9 +417,7 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] vlDATAIN = (Object[])pDataIN;
-                int xTemp = com.GenerarRMT(vlDATAIN);
-                return xTemp;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException exc)
             {
@@ -445,8 +441,7 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] vDataIN = (Object[])pDataIN;
-                com.AsignaEmpresa(vDataIN);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException exc)
             {
@@ -470,9 +465,8 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] arDataIN = (Object[])pDataIN;
                 object[] vrDOut;
-                int xTemp = com.EjecutarSQL(arDataIN, out vrDOut, out pStError);
+                int xTemp = com.EjecutarSQL((Object[])pDataIN, out vrDOut, out pStError);
                 pDataOUT = vrDOut;
                 return xTemp;
             }
@@ -483,18 +477,16 @@ namespace KAcProasBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                Object[] arDataIN = (Object[])pDataIN;
                 object[] vrDOut;
-                int xTemp = com.EjecutarSQL(arDataIN, out vrDOut, out pStError);
+                int xTemp = com.EjecutarSQL((Object[])pDataIN, out vrDOut, out pStError);
                 pDataOUT = vrDOut;
                 return xTemp;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] arDataIN = (Object[])pDataIN;
                 object[] vrDOut;
-                int xTemp = com.EjecutarSQL(arDataIN, out vrDOut, out pStError);
+                int xTemp = com.EjecutarSQL((Object[])pDataIN, out vrDOut, out pStError);
                 pDataOUT = vrDOut;
                 return xTemp;
             }
@@ -508,9 +500,8 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] dataIn = (Object[])pDataIn;
                 object[] vrDOut;
-                int xTemp = com.Procesar(dataIn, out vrDOut, out pStError);
+                int xTemp = com.Procesar((Object[])pDataIn, out vrDOut, out pStError);
                 pDataOut = vrDOut;
                 return xTemp;
             }
@@ -540,9 +531,8 @@ namespace KAcProasBD
         {
             try
             {
-                Object[] dataIn = (Object[])pDataIn;
                 object[] vrDOut;
-                int xTemp = com.Progreso(dataIn, out vrDOut, out pStError);
+                int xTemp = com.Progreso((Object[])pDataIn, out vrDOut, out pStError);
                 pDataOut = vrDOut;
                 return xTemp;
             }
@@ -553,18 +543,16 @@ namespace KAcProasBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                Object[] dataIn = (Object[])pDataIn;
                 object[] vrDOut;
-                int xTemp = com.Progreso(dataIn, out vrDOut, out pStError);
+                int xTemp = com.Progreso((Object[])pDataIn, out vrDOut, out pStError);
                 pDataOut = vrDOut;
                 return xTemp;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] dataIn = (Object[])pDataIn;
                 object[] vrDOut;
-                int xTemp = com.Progreso(dataIn, out vrDOut, out pStError);
+                int xTemp = com.Progreso((Object[])pDataIn, out vrDOut, out pStError);
                 pDataOut = vrDOut;
                 return xTemp;
             }
